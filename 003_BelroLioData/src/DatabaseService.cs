@@ -1,5 +1,5 @@
 using BelroLio.Common;
-using Microsoft.Data.SqlClient;
+using System.Data.SqlClient;
 using Microsoft.Extensions.Options;
 using System.Data;
 using Microsoft.Extensions.Logging;
@@ -26,7 +26,7 @@ namespace BelroLio.Data
 		{
 			_logger = logger;
 
-			if(settings.Value.UseLTA != 1)
+			if(settings.Value.UseDRAVEVAN != 1)
 			{
 				_connectionString = settings.Value.ConnectionString;
 			}

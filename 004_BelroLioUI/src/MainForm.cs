@@ -286,7 +286,10 @@ namespace BelroLio.UI
                     // Create trigger file
                     string triggerFile = Path.Combine(_folders.JobsFolder, $"job_{newJobId}.trigger");
                     // Same trigger name and content as a job added through the form.
-                    await File.WriteAllTextAsync(triggerFile, newJobId.ToString());
+                    using (var writer = new StreamWriter(triggerFile))
+                    {
+                        await writer.WriteAsync(newJobId.ToString());
+                    }
 
                     // Reload grid
                     await LoadJobs();

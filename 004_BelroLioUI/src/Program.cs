@@ -35,7 +35,7 @@ static class Program
                 retainedFileCountLimit: 7)
             .CreateLogger();
 
-        ApplicationConfiguration.Initialize(); // .NET 6+ high DPI handling
+        ApplicationConfiguration.Initialize(); // visual styles and text rendering
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
 
