@@ -137,7 +137,7 @@ namespace BelroLio.Data
 					using (var cmd = new SqlCommand(insertDefaultRecords, connection))
 					{
 						await cmd.ExecuteNonQueryAsync();
-						_logger.LogInformation("Inserted default records into " + ClassDataTable + " if empty.");
+						_logger.LogInformation("Inserted default records into " + DataClassTypesTable + " if empty.");
 					}
 					_logger.LogInformation("Successfully connected to database");
 				}
