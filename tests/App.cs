@@ -122,6 +122,18 @@ namespace BelroLio.Tests
             foreach (var row in grid.Rows.Cast<DataGridViewRow>().Where(which)) row.Selected = true;
         }
 
+        public static bool Fill(Form form, string box, string text)
+        {
+            Find<TextBox>(form, box).Text = text;
+            return true;
+        }
+
+        public static bool Ok(Form form)
+        {
+            Click(form, "btnOK");
+            return true;
+        }
+
         /// <summary>
         /// Clicks the button from the message loop, so that a modal window it opens does not block the caller.
         /// </summary>

@@ -56,10 +56,10 @@ namespace BelroLio.Tests
                 Assert.Equal("US SSN", list.GetItemText(list.Items[0]));
                 list.SetItemChecked(8, true);
                 list.SetItemChecked(0, true);
-                StartTests.Fill(dialog, "txtJobName", "added");
-                StartTests.Fill(dialog, "txtServer", "fs02");
-                StartTests.Fill(dialog, "txtPath", @"D:\Shares");
-                return StartTests.Ok(dialog);
+                Fill(dialog, "txtJobName", "added");
+                Fill(dialog, "txtServer", "fs02");
+                Fill(dialog, "txtPath", @"D:\Shares");
+                return Ok(dialog);
             });
             Until(() => Jobs(form).Any(j => j.JobName == "added"));
 
@@ -129,10 +129,10 @@ namespace BelroLio.Tests
             Drive(form, "addClassType", f =>
             {
                 if (!(f is DataClassType dialog)) return false;
-                StartTests.Fill(dialog, "txtClassName", "IBAN");
+                Fill(dialog, "txtClassName", "IBAN");
                 Find<ComboBox>(dialog, "cmbClassType").SelectedItem = "Sensitive";
-                StartTests.Fill(dialog, "txtPattern", @"\bGB\d{2}[A-Z]{4}\d{14}\b");
-                return StartTests.Ok(dialog);
+                Fill(dialog, "txtPattern", @"\bGB\d{2}[A-Z]{4}\d{14}\b");
+                return Ok(dialog);
             });
             Until(() => Patterns(form).Any(p => p.ClassName == "IBAN"));
             var added = Patterns(form).Single(p => p.ClassName == "IBAN");

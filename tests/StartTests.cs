@@ -66,18 +66,6 @@ namespace BelroLio.Tests
             Assert.DoesNotContain(Patterns(form), p => p.ClassName == "IBAN");
         }
 
-        internal static bool Fill(Form form, string box, string text)
-        {
-            Find<TextBox>(form, box).Text = text;
-            return true;
-        }
-
-        internal static bool Ok(Form form)
-        {
-            Click(form, "btnOK");
-            return true;
-        }
-
         [Fact]
         public void UseDravevan1_WithNoConfigFile_LogsItAndReadsNothing()
         {
