@@ -150,8 +150,7 @@ class Session(NetworkStream stream, SqliteConnection db)
         Done(0xFE, (ushort)(ok ? 0 : 0x02), 0);
     }
 
-    ushort U16() { pos += 2; return U16At(pos - 2); }
-    ushort U16At(int at) => BitConverter.ToUInt16(msg, at);
+    ushort U16() { pos += 2; return BitConverter.ToUInt16(msg, pos - 2); }
 
     // Returns the type and its maximum length: INTN, or NVARCHAR (0xFFFF for MAX).
     (byte, int) TypeInfo()
