@@ -59,7 +59,15 @@ namespace BelroLio.Tests
             return services.CreateScope().ServiceProvider.GetRequiredService<T>();
         }
 
-        public static DatabaseService Db() => Resolve<DatabaseService>(StandIn);
+        /// <summary>
+        /// A DatabaseService on the stand-in, once its tables exist (the constructor does not wait for them).
+        /// </summary>
+        public static DatabaseService Db()
+        {
+            var db = Resolve<DatabaseService>(StandIn);
+            Await(db.EnsureTablesExistAsync());
+            return db;
+        }
 
         public static Job NewJob(string name) => new Job { JobName = name, Server = "fs01", Path = @"\\fs01\data", FileInclusions = "*.txt", Patterns = "US SSN", PatternIds = "1", JobStatus = "Pending" };
 
@@ -102,6 +110,7 @@ namespace BelroLio.Tests
         public static MainForm Show(string connectionString = StandIn)
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            if (connectionString != null) Db();
             var form = Resolve<MainForm>(connectionString);
             form.Show();
             Until(() => Grid(form, "gridClassTypes").DataSource != null);

@@ -20,11 +20,10 @@ namespace BelroLio.Tests
         public void Start_SeedsTheDefaultPatternsOnlyWhenThereAreNone()
         {
             var db = Db();
-            Await(db.EnsureTablesExistAsync());
             foreach (var pattern in Await(db.GetPatterns())) Await(db.DeletePattern(pattern.Id));
 
-            Await(Db().EnsureTablesExistAsync());
-            Await(Db().EnsureTablesExistAsync());
+            Db(); // a start with no patterns left
+            Db(); // and one more
 
             var patterns = Await(db.GetPatterns());
             Assert.Equal(DefaultPatterns, patterns.Select(p => p.ClassName));
