@@ -140,8 +140,8 @@ class Session(NetworkStream stream, SqliteConnection db)
         var values = new List<(string, object)>();
         while (pos < msg.Length)
         {
-            var name = Encoding.Unicode.GetString(msg, pos + 1, msg[pos] * 2);
-            pos += 2 + msg[pos] * 2; // name and status flags
+            var name = ReadText();
+            pos++; // status flags
             values.Add((name, Value(TypeInfo())));
         }
         bool ok = Run((string)values[0].Item2, values.Skip(2), 0xFF);
@@ -151,6 +151,14 @@ class Session(NetworkStream stream, SqliteConnection db)
     }
 
     ushort U16() { pos += 2; return BitConverter.ToUInt16(msg, pos - 2); }
+
+    // B_VARCHAR: a length in characters, then UTF-16LE.
+    string ReadText()
+    {
+        int length = msg[pos++] * 2;
+        pos += length;
+        return Encoding.Unicode.GetString(msg, pos - length, length);
+    }
 
     // Returns the type and its maximum length: INTN, or NVARCHAR (0xFFFF for MAX).
     (byte, int) TypeInfo()
@@ -315,18 +323,25 @@ class Session(NetworkStream stream, SqliteConnection db)
         {
             pos += 6; // user type and flags
             var type = TypeInfo();
-            columns.Add((Encoding.Unicode.GetString(msg, pos + 1, msg[pos] * 2), type));
-            pos += 1 + msg[pos] * 2;
+            columns.Add((ReadText(), type));
         }
         var insert = $"INSERT INTO {bulkTable} ({string.Join(", ", columns.Select(c => c.name))}) VALUES ({string.Join(", ", columns.Select((c, i) => "@p" + i))})";
         int rows = 0;
         Query("BEGIN", []);
-        for (; msg[pos] == 0xD1; rows++)
+        try
         {
-            pos++;
-            Query(insert, columns.Select((c, i) => ("@p" + i, Value(c.type))).ToList());
+            for (; msg[pos] == 0xD1; rows++)
+            {
+                pos++;
+                Query(insert, columns.Select((c, i) => ("@p" + i, Value(c.type))).ToList());
+            }
+            Query("COMMIT", []);
         }
-        Query("COMMIT", []);
+        catch
+        {
+            Query("ROLLBACK", []); // the connection is shared: leave no transaction open
+            throw;
+        }
         Done(0xFD, 0x10, rows);
     }
 }
