@@ -60,14 +60,9 @@ namespace BelroLio.Tests
         }
 
         /// <summary>
-        /// A DatabaseService on the stand-in, once its tables exist (the constructor does not wait for them).
+        /// A DatabaseService on the stand-in; its constructor waits for the tables and default patterns.
         /// </summary>
-        public static DatabaseService Db()
-        {
-            var db = Resolve<DatabaseService>(StandIn);
-            Await(db.EnsureTablesExistAsync());
-            return db;
-        }
+        public static DatabaseService Db() => Resolve<DatabaseService>(StandIn);
 
         public static Job NewJob(string name) => new Job { JobName = name, Server = "fs01", Path = @"\\fs01\data", FileInclusions = "*.txt", Patterns = "US SSN", PatternIds = "1", JobStatus = "Pending" };
 

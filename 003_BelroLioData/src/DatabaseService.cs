@@ -52,9 +52,9 @@ namespace BelroLio.Data
                     return;
                 }
             }
-            // This call is not awaited, so the constructor returns before the tables and default
-            // patterns exist. Errors inside it are caught and logged, never thrown to the caller.
-            EnsureTablesExistAsync();
+            // Waits on the thread pool, so the tables and default patterns exist before the
+            // constructor returns. Errors inside it are caught and logged, never thrown to the caller.
+            Task.Run(EnsureTablesExistAsync).GetAwaiter().GetResult();
 		}
 
 		public async Task EnsureTablesExistAsync()
