@@ -138,7 +138,7 @@ namespace BelroLio.UI
             // The path is quoted so folders with spaces stay one argument for net share.
             string arguments = $"share {shareName}=\"{folderPath}\" /GRANT:everyone,READ";
 
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo = new ProcessStartInfo
             {
                 FileName = "net",
