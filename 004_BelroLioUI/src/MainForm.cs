@@ -267,13 +267,13 @@ namespace BelroLio.UI
                     // Get selected job data
                     var selectedRow = gridScanJobs.SelectedRows[0];
                     // The copy is built from the grid cells, not reloaded from the database; an
-                    // empty cell makes ToString throw, which the catch below reports.
+                    // empty File Inclusions cell is copied as null.
                     var newJob = new Job
                     {
                         JobName = selectedRow.Cells["JobName"].Value.ToString() + "_copy",
                         Server = selectedRow.Cells["Server"].Value.ToString(),
                         Path = selectedRow.Cells["Path"].Value.ToString(),
-                        FileInclusions = selectedRow.Cells["FileInclusions"].Value.ToString(),
+                        FileInclusions = selectedRow.Cells["FileInclusions"].Value?.ToString(),
                         Patterns = selectedRow.Cells["Patterns"].Value.ToString(),
                         PatternIds = selectedRow.Cells["PatternIds"].Value.ToString(),
                         JobStatus = "Pending", // Reset status
