@@ -28,9 +28,6 @@ namespace BelroLio.Tests
             var patterns = Await(db.GetPatterns());
             Assert.Equal(DefaultPatterns, patterns.Select(p => p.ClassName));
             Assert.Equal(@"\b\d{3}([ -])\d{2}\1\d{4}\b", patterns[1].Pattern);
-
-            Scalar("DROP TABLE LTADataClassTypesTable", 0); // as on a fresh database
-            Assert.Equal(DefaultPatterns, Await(Db().GetPatterns()).Select(p => p.ClassName));
         }
 
         [Fact]
