@@ -94,6 +94,9 @@ namespace BelroLio.Tests
             original.JobStatus = "Completed";
             int id = Await(Db().InsertJob(original));
             Await(Db().UpdateJobStatus(id, "Completed", 12));
+            var bare = NewJob("bare");
+            bare.FileInclusions = null;
+            int bareId = Await(Db().InsertJob(bare));
             using var form = Show();
             var grid = Grid(form, "gridScanJobs");
 
@@ -107,11 +110,6 @@ namespace BelroLio.Tests
             Assert.Equal(("fs01", "*.txt", "US SSN", "1", "Pending", 0), (copy.Server, copy.FileInclusions, copy.Patterns, copy.PatternIds, copy.JobStatus, copy.RecordsInserted));
             Assert.Equal(copy.JobId.ToString(), File.ReadAllText(Path.Combine(ProgramParent, "Jobs", $"job_{copy.JobId}.trigger")));
 
-            var bare = NewJob("bare");
-            bare.FileInclusions = null;
-            int bareId = Await(Db().InsertJob(bare));
-            Click(form, "btn_Refresh");
-            Until(() => Jobs(form).Any(j => j.JobId == bareId));
             Select(grid, r => (int)r.Cells["JobId"].Value == bareId);
             Drive(form, "btnDuplicate", f => Jobs(form).Any(j => j.JobName == "bare_copy") || CloseMessage()(f));
             Assert.Contains(Jobs(form), j => j.JobName == "bare_copy" && j.FileInclusions == null);
