@@ -11,4 +11,4 @@ if ! (echo > /dev/tcp/127.0.0.1/1433) 2>/dev/null; then
   trap 'kill $!' EXIT
   until (echo > /dev/tcp/127.0.0.1/1433) 2>/dev/null; do sleep 0.2; done
 fi
-mono 004_BelroLioUI/bin/Debug/net48/BelroLio.UI.exe
+mono BelroLio.UI/bin/Debug/net48/BelroLio.UI.exe
