@@ -175,9 +175,7 @@ namespace BelroLio.UI
             {
                 try
                 {
-                    ClassTypes type = form.SelectedClassType;
-
-                    await _dbService.InsertPattern(type);
+                    await _dbService.InsertPattern(form.SelectedClassType);
                     await LoadClassTypes();
                 }
                 catch (Exception ex)
@@ -213,11 +211,9 @@ namespace BelroLio.UI
             {
                 try
                 {
-                    Job jobFullClass = form.JobClass;
-
                     // The trigger file is written only after the insert returns, so its name
                     // carries the database id.
-                    int jobId = await _dbService.InsertJob(jobFullClass);
+                    int jobId = await _dbService.InsertJob(form.JobClass);
 
                     // For example, job id 42 gives job_42.trigger containing the text 42.
                     string triggerFile = Path.Combine(_folders.JobsFolder, $"job_{jobId}.trigger");
