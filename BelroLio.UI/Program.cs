@@ -18,17 +18,17 @@ static class Program
     {
         // BaseDirectory ends with a separator, so the first GetParent only trims it and the second
         // climbs one level. The Logs folder is therefore a sibling of the program folder.
-        var baseDir = Path.Combine(Directory.GetParent(Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory).FullName).FullName, "Logs");
-        if (!Directory.Exists(baseDir))
+        var logFolder = Path.Combine(Directory.GetParent(Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory).FullName).FullName, "Logs");
+        if (!Directory.Exists(logFolder))
         {
-            Directory.CreateDirectory(baseDir);
+            Directory.CreateDirectory(logFolder);
         }
 
         // A rolling interval of Day inserts the date before the extension in each file name. Only
         // the newest 7 files are kept, and a file stops growing at 1 GB.
         Log.Logger = new LoggerConfiguration()
             .MinimumLevel.Debug()
-            .WriteTo.File(Path.Combine(baseDir, "ui-log-.log"),
+            .WriteTo.File(Path.Combine(logFolder, "ui-log-.log"),
                 rollingInterval: RollingInterval.Day,
                 outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss} [{Level}] {Message}{NewLine}{Exception}",
                 fileSizeLimitBytes: 1_073_741_824, // 1 GB per file
